@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
 
-public class VoxelRenderCPU
+public class VoxelRender
 {
     private float[] sinTable;
     public bool isDynamicOnly = false;
@@ -73,7 +73,28 @@ public class VoxelRenderCPU
 
     private Mesh[] mesh = new Mesh[8];
 
-    public VoxelRenderCPU(int Width, int Depth, int Height, int levelWidthScale, int levelDepthScale)
+    private class Popup
+    {
+        public Vector3 position;
+        public string text;
+        public int frames = 60;
+    }
+
+    List<Popup> popups = new List<Popup>();
+
+    // A 5 x 5 font with only the characters the game writes; a character is 7 voxels wide.
+    private static readonly Dictionary<char, string[]> font = new Dictionary<char, string[]>
+    {
+        { 'U', new[] { "X...X", "X...X", "X...X", "X...X", ".XXX." } },
+        { 'P', new[] { "XXXX.", "X...X", "XXXX.", "X....", "X...." } },
+        { 'G', new[] { ".XXXX", "X....", "X..XX", "X...X", ".XXX." } },
+        { 'R', new[] { "XXXX.", "X...X", "XXXX.", "X..X.", "X...X" } },
+        { 'A', new[] { ".XXX.", "X...X", "XXXXX", "X...X", "X...X" } },
+        { 'D', new[] { "XXXX.", "X...X", "X...X", "X...X", "XXXX." } },
+        { 'E', new[] { "XXXXX", "X....", "XXXX.", "X....", "XXXXX" } },
+    };
+
+    public VoxelRender(int Width, int Depth, int Height, int levelWidthScale, int levelDepthScale)
     {
         scaleDepth = levelDepthScale;
         scaleWidth = levelWidthScale;
@@ -97,7 +118,7 @@ public class VoxelRenderCPU
         InitRender();
     }
 
-    public VoxelRenderCPU(int Width, int Depth, int Height)
+    public VoxelRender(int Width, int Depth, int Height)
     {
         scaleDepth = 1;
         scaleWidth = 1;
@@ -281,6 +302,7 @@ public class VoxelRenderCPU
         // step.
         doDebrises();
         doDebrises();
+        DrawPopups();
         ApplyGeom();
     }
 
@@ -491,6 +513,61 @@ public class VoxelRenderCPU
             }
         }
 
+    }
+
+    /// <summary>
+    /// Clears everything a screen leaves behind: level, screen buffer, dynamic voxels, particles,
+    /// voxel objects and popups, and puts the viewport back at 0.
+    /// </summary>
+    public void Reset()
+    {
+        ClearAll();
+        debrisList.Clear();
+        for (int k = 0; k < Global.levelSize; k++)
+        {
+            chunks[k].Clear();
+        }
+        popups.Clear();
+        SetViewportPosition(0, 0);
+    }
+
+    /// <summary>
+    /// Shows text in the dynamic layer for 60 frames, at a position relative to the viewport.
+    /// </summary>
+    public void AddPopup(Vector3 position, string text)
+    {
+        popups.Add(new Popup { position = position, text = text });
+    }
+
+    private void DrawPopups()
+    {
+        for (int i = 0; i < popups.Count; i++)
+        {
+            Popup popup = popups[i];
+            for (int c = 0; c < popup.text.Length; c++)
+            {
+                string[] glyph;
+                if (!font.TryGetValue(popup.text[c], out glyph))
+                {
+                    continue;
+                }
+                for (int row = 0; row < glyph.Length; row++)
+                {
+                    for (int col = 0; col < glyph[row].Length; col++)
+                    {
+                        if (glyph[row][col] == 'X')
+                        {
+                            SetVoxel(viewPos + popup.position + new Vector3(c * 7 + col, glyph.Length - 1 - row, 0), 148, Layer.Dynamic);
+                        }
+                    }
+                }
+            }
+            popup.frames--;
+            if (popup.frames <= 0)
+            {
+                popups.RemoveAt(i--);
+            }
+        }
     }
 
     public void ClearAll()
@@ -780,6 +857,21 @@ public class VoxelRenderCPU
     public void SpawnParticle(Vector3 position, Vector3 velocity, byte color, int lifeTime)
     {
         debrisList.Add(new Particle(position, velocity, lifeTime, color));
+    }
+
+    public void SpawnParticle(Vector3 position, Vector3 velocity, byte color, int lifeTime, float gravity)
+    {
+        Particle particle = new Particle(position, velocity, lifeTime, color);
+        particle.gravity = gravity;
+        debrisList.Add(particle);
+    }
+
+    /// <summary>
+    /// Debris never expires and settles into the static layer where it lands.
+    /// </summary>
+    public void SpawnDebris(Vector3 position, Vector3 velocity, byte color)
+    {
+        SpawnParticle(position, velocity, color);
     }
 
     private void doDebrises()
