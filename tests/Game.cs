@@ -64,6 +64,11 @@ static class Game
     public static GameplayScreen Play()
     {
         Start();
+        return PlayFromTitle();
+    }
+
+    public static GameplayScreen PlayFromTitle()
+    {
         WaitLoaded();
         Frames(1);
         Press(true);

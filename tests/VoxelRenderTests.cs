@@ -53,9 +53,12 @@ public class VoxelRenderTests
         render.SetVoxel(8, 0, 5, 1, Layer.Static);
         render.SpawnDebris(new Vector3(5, 8, 5), Vector3.zero, 77);
         render.SpawnParticle(new Vector3(8, 8, 5), Vector3.zero, 90, 30);
+        // Without gravity a particle flies straight, as the title's do.
+        render.SpawnParticle(new Vector3(12, 8, 5), Vector3.forward, 50, 40, -0f);
 
         render.WaitGeometry();
         Assert.Equal(77, render.GetVoxel(5, 7, 5, Layer.Dynamic));
+        Assert.Equal(50, render.GetVoxel(12, 8, 7, Layer.Dynamic));
         for (int i = 0; i < 10; i++)
         {
             render.WaitGeometry();
