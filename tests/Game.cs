@@ -33,10 +33,11 @@ static class Game
         return controller;
     }
 
-    public static void Press(bool fire, float horizontal = 0)
+    public static void Press(bool fire, float horizontal = 0, float vertical = 0)
     {
         Input.SetButton("Fire1", fire);
         Input.SetAxis("Horizontal", horizontal);
+        Input.SetAxis("Vertical", vertical);
     }
 
     public static void Frames(int count)

@@ -24,6 +24,22 @@ public class GameControllerTests
     }
 
     [Fact]
+    public void InPlayTheLabelsShowTheShipsEnergyEasingUpgradeAndLevel()
+    {
+        Ship ship = Game.Play().ship;
+        ship.upgradeEnergy = 25;
+        ship.level = 1;
+        // The displayed energy starts at 10 and moves 2 a frame toward the energy.
+        Game.Frames(1);
+        Assert.Contains("Energy: 12", Game.labels);
+        Assert.Contains("Upgrade: 1", Game.labels);
+        Assert.Contains("Level: 1", Game.labels);
+        ship.energy = 11;
+        Game.Frames(1);
+        Assert.Contains("Energy: 11", Game.labels);
+    }
+
+    [Fact]
     public void FireStartsGreenLandOnlyOnceItHasBeenReleased()
     {
         Game.Start();

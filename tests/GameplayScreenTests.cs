@@ -39,6 +39,109 @@ public class GameplayScreenTests
     }
 
     [Fact]
+    public void EachEnemyKindShootsLasersFollowsOrCutsTheGround()
+    {
+        GameplayScreen screen = Game.Play();
+        VoxelRender render = screen.voxelRender;
+        PathCreation.PathCreator middle = Game.controller.Pathes[9];
+        // Solid ground where the enemies start, so that a cut shows.
+        void FillGround() => render.DrawBox(60, 0, (int)screen.levelPosition.z + 224, 32, 8, 32, 9, Layer.Static);
+
+        // The first of a wave fires after 22 frames.
+        screen.enemies.Add(new Enemy(Vector3.zero, VoxelMeshName.TinyShotEnemy, middle, 1));
+        Game.played.Clear();
+        Game.Frames(22);
+        Assert.Empty(screen.shots);
+        Game.Frames(1);
+        Assert.True(screen.shots.Single().isEnemy);
+        Assert.True(Game.Sounded("EnemyShot"));
+
+        screen.enemies.Clear();
+        FillGround();
+        Enemy laser = new Enemy(Vector3.up * 16, VoxelMeshName.SuperShotEnemy, middle, 1);
+        screen.enemies.Add(laser);
+        Game.played.Clear();
+        Game.Frames(1);
+        Assert.True(laser.isLazer);
+        for (int y = 1; y < 6; y++)
+        {
+            Assert.Equal(0, render.GetVoxel((int)laser.targetPosition.x, y, (int)laser.targetPosition.z, Layer.Static));
+        }
+        Assert.True(Game.Sounded("FastLaserSound"));
+
+        screen.enemies.Clear();
+        // Path 9 keeps to x 76, as does the ship; this one starts 40 to the right, within reach.
+        Enemy snow = new Enemy(new Vector3(40, 0, -32), VoxelMeshName.TinySnowEnemy, middle, 1);
+        screen.enemies.Add(snow);
+        Game.Frames(1);
+        float startX = snow.position.x;
+        Game.Frames(10);
+        Assert.Equal(startX - 10 * 0.6f, snow.position.x, 3);
+
+        screen.enemies.Clear();
+        FillGround();
+        // Path 12 runs low, at height 8.
+        Enemy low = new Enemy(Vector3.zero, VoxelMeshName.TinyEnemy, Game.controller.Pathes[12], 1);
+        screen.enemies.Add(low);
+        Game.played.Clear();
+        Game.Frames(1);
+        Assert.Equal(0, render.GetVoxel(low.position + Vector3.down * 4, Layer.Static));
+        Assert.Equal(9, render.GetVoxel(low.position + Vector3.down * 8, Layer.Static));
+        Assert.True(Game.Sounded("Crunch"));
+    }
+
+    [Fact]
+    public void SteeringMovesTheShipAtMost2Point1AFrameAndKeepsItInThePlayfield()
+    {
+        GameplayScreen screen = Game.Play();
+        Ship ship = screen.ship;
+        float longestStep = 0;
+        // Held diagonally, each axis runs into its edge.
+        void Hold(float steer, int frames)
+        {
+            Game.Press(false, steer, steer);
+            for (int i = 0; i < frames; i++)
+            {
+                Vector3 before = ship.position;
+                Game.Frames(1);
+                longestStep = System.Math.Max(longestStep, Vector3.Distance(before, ship.position));
+            }
+        }
+
+        Hold(-1, 45);
+        Assert.Equal(new Vector3(16, 14, 8), ship.position);
+        Hold(1, 160);
+        Assert.Equal(new Vector3(135, 14, 239), ship.position);
+        Assert.Equal(2.1f, longestStep, 3);
+    }
+
+    [Fact]
+    public void FireHeldSendsAVolleyEveryThirdFrameThatGrowsWithTheLevelAndShotsLast360Frames()
+    {
+        GameplayScreen screen = Game.Play();
+        Game.Press(true);
+        Game.Frames(1);
+        Assert.Equal(2, screen.shots.Count);
+        Game.Frames(2);
+        Assert.Equal(2, screen.shots.Count);
+        Game.Frames(1);
+        Assert.Equal(4, screen.shots.Count);
+
+        for (int level = 1; level <= 2; level++)
+        {
+            screen.ship.level = level;
+            screen.shots.Clear();
+            Game.Frames(3);
+            Assert.Equal(level == 1 ? 3 : 5, screen.shots.Count);
+        }
+        Game.Press(false);
+        Game.Frames(359);
+        Assert.Equal(5, screen.shots.Count);
+        Game.Frames(1);
+        Assert.Empty(screen.shots);
+    }
+
+    [Fact]
     public void ShotsKillAStrongEnemyAndItLeavesAPrize()
     {
         GameplayScreen screen = Game.Play();
