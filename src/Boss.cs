@@ -69,6 +69,7 @@ public class Boss
   public float distanceTravaled;
   public float speed;
   public int shotCount;
+  protected int pathCount;
   protected int localCount;
   
   protected float sinCount;
@@ -398,8 +399,7 @@ public class OctaBoss : Boss
 
   public override void Update()
   {
-    // Reached when NextPhase runs past the last phase, for example through a NextPhase action or
-    // an exhausted final phase.
+    // Reached when NextPhase runs past the last phase, for example through a NextPhase action.
     if (currentPhase >= phases.Count)
     {
       disabled = true;
@@ -409,9 +409,7 @@ public class OctaBoss : Boss
 
     sinCount += 0.25f;
     Phase phase = phases[currentPhase];
-    // Only an exact 0 counts here; final-phase energy that goes negative is caught through
-    // NextAction and the check above instead.
-    if (currentPhase == phases.Count - 1 && phase.phaseEnergy == 0)
+    if (currentPhase == phases.Count - 1 && phase.phaseEnergy <= 0)
     {
       disabled = true;
       Die();
@@ -499,8 +497,8 @@ public class OctaBoss : Boss
   }
 
   /// <summary>
-  /// Accelerates toward maxSpeed at the start and brakes toward 0.01 near the end, then moves to
-  /// the next action once the path length is reached.
+  /// Accelerates toward maxSpeed at the start and brakes toward 0.01 near the end of each pass,
+  /// then moves to the next action once the path has been covered pathRepeat times.
   /// </summary>
   private void MoveByPath(Action activeAction)
   {
@@ -520,9 +518,17 @@ public class OctaBoss : Boss
 
     if (this.distanceTravaled >= activeAction.path.path.length)
     {
+      pathCount++;
+      if (pathCount < activeAction.pathRepeat)
+      {
+        // The next pass starts again from the beginning of the path.
+        distanceTravaled = 0;
+      }
+      else
       {
         // Pulls the distance just inside the path end; NextAction then resets it to 0.
         distanceTravaled = activeAction.path.path.length - this.speed;
+        pathCount = 0;
         this.NextAction();
       }
     }

@@ -38,15 +38,20 @@ public class Tentacle {
     }
 
     public bool CheckCollision(Vector3 hitPosition,float hitRadius){
-        // Uses the same radius series as Draw so hits line up with the spheres that are drawn.
-        // Returns on the first part that overlaps.
+        // Uses the same radius series and sway as Draw so hits line up with the spheres that are
+        // drawn. Returns on the first part that overlaps.
         float shotScale=parts.Count;
+        int i=0;
         foreach (var part in parts) {
-            if(Vector3.Distance(part+position,hitPosition)<shotScale+hitRadius)
+            Vector3 swayed=part;
+            swayed.x=i*tentacleRadius*Mathf.Sin(localCount-0.0174f*16*position.x/4);
+            swayed.z=i*tentacleRadius*Mathf.Sin(localCount-0.0174f*4f*4*position.x);
+            if(Vector3.Distance(swayed+position,hitPosition)<shotScale+hitRadius)
             {
                return true; 
             }
             shotScale*=0.9f;
+            i++;
         }
         return false;
 

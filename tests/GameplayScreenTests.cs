@@ -91,6 +91,30 @@ public class GameplayScreenTests
     }
 
     [Fact]
+    public void ATentacleRisesOutOfTheGroundAndStopsShotsWhereItsSwayingSpheresAreDrawn()
+    {
+        GameplayScreen screen = Game.Play();
+        screen.generators.Add(new EnemyGenerator(0, 0, new Vector3(76, -22, 192)));
+        Game.played.Clear();
+        Game.Frames(120);
+        Tentacle tentacle = screen.tentacles.Single();
+        Assert.Equal(4, tentacle.position.y);
+        Assert.True(Game.Sounded("TentacleSound"));
+
+        // The tip is the topmost sphere of colour 82, swayed far from the tentacle's axis.
+        List<Voxel> drawn = screen.voxelRender.dynamicVoxels.Where(voxel => voxel.color == 82).ToList();
+        int top = drawn.Max(voxel => voxel.y);
+        List<Voxel> tip = drawn.Where(voxel => voxel.y == top).ToList();
+        Shot onTip = new Shot(new Vector3((float)tip.Average(voxel => voxel.x), top - 2, (float)tip.Average(voxel => voxel.z)), Vector3.zero, false);
+        Shot onAxis = new Shot(tentacle.position + Vector3.up * 22, Vector3.zero, false);
+        screen.shots.Add(onTip);
+        screen.shots.Add(onAxis);
+        Game.Frames(1);
+        Assert.True(onTip.disabled);
+        Assert.False(onAxis.disabled);
+    }
+
+    [Fact]
     public void SteeringMovesTheShipAtMost2Point1AFrameAndKeepsItInThePlayfield()
     {
         GameplayScreen screen = Game.Play();
