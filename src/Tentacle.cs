@@ -41,12 +41,11 @@ public class Tentacle {
         // Uses the same radius series and sway as Draw so hits line up with the spheres that are
         // drawn. Returns on the first part that overlaps.
         float shotScale=parts.Count;
+        Vector3 sway=new Vector3(tentacleRadius*Mathf.Sin(localCount-0.0174f*16*position.x/4),0,
+            tentacleRadius*Mathf.Sin(localCount-0.0174f*4f*4*position.x));
         int i=0;
         foreach (var part in parts) {
-            Vector3 swayed=part;
-            swayed.x=i*tentacleRadius*Mathf.Sin(localCount-0.0174f*16*position.x/4);
-            swayed.z=i*tentacleRadius*Mathf.Sin(localCount-0.0174f*4f*4*position.x);
-            if(Vector3.Distance(swayed+position,hitPosition)<shotScale+hitRadius)
+            if(Vector3.Distance(part+i*sway+position,hitPosition)<shotScale+hitRadius)
             {
                return true; 
             }
