@@ -165,21 +165,21 @@ public class VoxelRender
         {
             chunks[k] = new List<VoxelObject>();
         }
-        for (int l = 0; l < 8; l++)
+        for (int k = 0; k < 8; k++)
         {
-            vertices[l] = new List<Vector3>();
-            triangles[l] = new List<int>();
-            colors[l] = new List<Color>();
+            vertices[k] = new List<Vector3>();
+            triangles[k] = new List<int>();
+            colors[k] = new List<Color>();
         }
         GameObject voxelChunks = GameObject.Find("VoxelChunks");
         voxelChunks.transform.position = new Vector3(-Width / 2 * 0.1f, 0, -Depth / 2 * 0.1f + 1.2f);
-        for (int m = 0; m < 8; m++)
+        for (int k = 0; k < 8; k++)
         {
-            mesh[m] = voxelChunks.transform.GetChild(m).gameObject
+            mesh[k] = voxelChunks.transform.GetChild(k).gameObject
                 .GetComponent<MeshFilter>().mesh;
             // 32-bit indices are needed because one slab can go beyond 65535 vertices.
-            mesh[m].indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
-            mesh[m].MarkDynamic();
+            mesh[k].indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
+            mesh[k].MarkDynamic();
         }
         // The first build runs on the empty buffer, so WaitGeometry always has threads to join.
         RunGeom();
@@ -308,22 +308,22 @@ public class VoxelRender
 
     private void buildMesh(int k)
     {
-        int num = resMult * k + 1;
+        int startX = resMult * k + 1;
         if (vertices[k].Count > 0)
         {
             vertices[k].Clear();
             triangles[k].Clear();
             colors[k].Clear();
         }
-        int num2 = 0;
-        int num3 = 0;
+        int visibleVoxels = 0;
+        int vertexCount = 0;
         // Each worker owns a slab of resMult x-slices starting at x = resMult*k + 1, so slab k
         // covers x in [resMult*k+1, resMult*(k+1)]. With Width 64, resMult is 8 and worker 0 reads
         // x 1..8 while worker 7 reads x 57..64, leaving the padding slices x = 0 and x = Width+1
         // unread.
-        int start = num * Height2 * Depth2;
+        int start = startX * Height2 * Depth2;
         int end = start + resMult * Height2 * Depth2;
-        int x = num;
+        int x = startX;
         // y starts at Depth2 so the first increment wraps it to 0 and bumps z to 1, which skips
         // the z = 0 padding row of the first slice.
         int y = Depth2;
@@ -343,35 +343,35 @@ public class VoxelRender
             }
             if (voxelScreen[i] != 0)
             {
-                int num4 = num3;
+                int vertexCountBefore = vertexCount;
                 // Vertices on the low-x side take sinTable[x - 1] and those on the high-x side
                 // take sinTable[x], so neighbouring columns share an edge height and the curved
                 // surface stays seamless.
-                Vector3 a = new Vector3((float)x - 0.5f, z + 0.5f + sinTable[x - 1], (float)y - 0.5f);
-                Vector3 b = new Vector3((float)x - 0.5f, z + 0.5f + sinTable[x - 1], (float)y + 0.5f);
-                Vector3 b2 = new Vector3((float)x + 0.5f, z + 0.5f + sinTable[x], (float)y - 0.5f);
-                Vector3 b3 = new Vector3((float)x + 0.5f, z + 0.5f + sinTable[x], (float)y + 0.5f);
-                Vector3 a2 = new Vector3((float)x - 0.5f, z - 0.5f + sinTable[x - 1], (float)y - 0.5f);
-                Vector3 a3 = new Vector3((float)x - 0.5f, z - 0.5f + sinTable[x - 1], (float)y + 0.5f);
-                Vector3 b4 = new Vector3((float)x + 0.5f, z - 0.5f + sinTable[x], (float)y - 0.5f);
-                Vector3 b5 = new Vector3((float)x + 0.5f, z - 0.5f + sinTable[x], (float)y + 0.5f);
-                Color32 color32 = palette[(int)voxelScreen[i]];
+                Vector3 leftTopNear = new Vector3(x - 0.5f, z + 0.5f + sinTable[x - 1], y - 0.5f);
+                Vector3 leftTopFar = new Vector3(x - 0.5f, z + 0.5f + sinTable[x - 1], y + 0.5f);
+                Vector3 rightTopNear = new Vector3(x + 0.5f, z + 0.5f + sinTable[x], y - 0.5f);
+                Vector3 rightTopFar = new Vector3(x + 0.5f, z + 0.5f + sinTable[x], y + 0.5f);
+                Vector3 leftBottomNear = new Vector3(x - 0.5f, z - 0.5f + sinTable[x - 1], y - 0.5f);
+                Vector3 leftBottomFar = new Vector3(x - 0.5f, z - 0.5f + sinTable[x - 1], y + 0.5f);
+                Vector3 rightBottomNear = new Vector3(x + 0.5f, z - 0.5f + sinTable[x], y - 0.5f);
+                Vector3 rightBottomFar = new Vector3(x + 0.5f, z - 0.5f + sinTable[x], y + 0.5f);
+                Color32 color32 = palette[voxelScreen[i]];
                 // The neighbour reads at i - 1, i + Depth2 and i ± Depth2Height2 rely on the
                 // one-voxel zero border around voxelScreen. Without that border they would wrap
                 // into the next row or run past the array.
                 if (voxelScreen[i - 1] == 0)
                 {
-                    vertices[k].Add(a2);
-                    vertices[k].Add(b4);
-                    vertices[k].Add(a);
-                    vertices[k].Add(b2);
-                    num3 += 4;
-                    triangles[k].Add(num3 - 4);
-                    triangles[k].Add(num3 - 2);
-                    triangles[k].Add(num3 - 3);
-                    triangles[k].Add(num3 - 2);
-                    triangles[k].Add(num3 - 1);
-                    triangles[k].Add(num3 - 3);
+                    vertices[k].Add(leftBottomNear);
+                    vertices[k].Add(rightBottomNear);
+                    vertices[k].Add(leftTopNear);
+                    vertices[k].Add(rightTopNear);
+                    vertexCount += 4;
+                    triangles[k].Add(vertexCount - 4);
+                    triangles[k].Add(vertexCount - 2);
+                    triangles[k].Add(vertexCount - 3);
+                    triangles[k].Add(vertexCount - 2);
+                    triangles[k].Add(vertexCount - 1);
+                    triangles[k].Add(vertexCount - 3);
                     colors[k].Add(color32);
                     colors[k].Add(color32);
                     colors[k].Add(color32);
@@ -379,17 +379,17 @@ public class VoxelRender
                 }
                 if (voxelScreen[i + Depth2] == 0)
                 {
-                    vertices[k].Add(a);
-                    vertices[k].Add(b2);
-                    vertices[k].Add(b);
-                    vertices[k].Add(b3);
-                    num3 += 4;
-                    triangles[k].Add(num3 - 4);
-                    triangles[k].Add(num3 - 2);
-                    triangles[k].Add(num3 - 3);
-                    triangles[k].Add(num3 - 2);
-                    triangles[k].Add(num3 - 1);
-                    triangles[k].Add(num3 - 3);
+                    vertices[k].Add(leftTopNear);
+                    vertices[k].Add(rightTopNear);
+                    vertices[k].Add(leftTopFar);
+                    vertices[k].Add(rightTopFar);
+                    vertexCount += 4;
+                    triangles[k].Add(vertexCount - 4);
+                    triangles[k].Add(vertexCount - 2);
+                    triangles[k].Add(vertexCount - 3);
+                    triangles[k].Add(vertexCount - 2);
+                    triangles[k].Add(vertexCount - 1);
+                    triangles[k].Add(vertexCount - 3);
                     colors[k].Add(color32);
                     colors[k].Add(color32);
                     colors[k].Add(color32);
@@ -399,17 +399,17 @@ public class VoxelRender
                 // are emitted everywhere.
                 if (x > Width2 / 2 && voxelScreen[i - Depth2Height2] == 0)
                 {
-                    vertices[k].Add(a3);
-                    vertices[k].Add(a2);
-                    vertices[k].Add(b);
-                    vertices[k].Add(a);
-                    num3 += 4;
-                    triangles[k].Add(num3 - 4);
-                    triangles[k].Add(num3 - 2);
-                    triangles[k].Add(num3 - 3);
-                    triangles[k].Add(num3 - 2);
-                    triangles[k].Add(num3 - 1);
-                    triangles[k].Add(num3 - 3);
+                    vertices[k].Add(leftBottomFar);
+                    vertices[k].Add(leftBottomNear);
+                    vertices[k].Add(leftTopFar);
+                    vertices[k].Add(leftTopNear);
+                    vertexCount += 4;
+                    triangles[k].Add(vertexCount - 4);
+                    triangles[k].Add(vertexCount - 2);
+                    triangles[k].Add(vertexCount - 3);
+                    triangles[k].Add(vertexCount - 2);
+                    triangles[k].Add(vertexCount - 1);
+                    triangles[k].Add(vertexCount - 3);
                     colors[k].Add(color32);
                     colors[k].Add(color32);
                     colors[k].Add(color32);
@@ -417,17 +417,17 @@ public class VoxelRender
                 }
                 if (voxelScreen[i + Depth2Height2] == 0)
                 {
-                    vertices[k].Add(b4);
-                    vertices[k].Add(b5);
-                    vertices[k].Add(b2);
-                    vertices[k].Add(b3);
-                    num3 += 4;
-                    triangles[k].Add(num3 - 4);
-                    triangles[k].Add(num3 - 2);
-                    triangles[k].Add(num3 - 3);
-                    triangles[k].Add(num3 - 2);
-                    triangles[k].Add(num3 - 1);
-                    triangles[k].Add(num3 - 3);
+                    vertices[k].Add(rightBottomNear);
+                    vertices[k].Add(rightBottomFar);
+                    vertices[k].Add(rightTopNear);
+                    vertices[k].Add(rightTopFar);
+                    vertexCount += 4;
+                    triangles[k].Add(vertexCount - 4);
+                    triangles[k].Add(vertexCount - 2);
+                    triangles[k].Add(vertexCount - 3);
+                    triangles[k].Add(vertexCount - 2);
+                    triangles[k].Add(vertexCount - 1);
+                    triangles[k].Add(vertexCount - 3);
                     colors[k].Add(color32);
                     colors[k].Add(color32);
                     colors[k].Add(color32);
@@ -435,9 +435,9 @@ public class VoxelRender
                 }
                 // A voxel counts toward the statistic only when at least one of its faces was
                 // emitted, so fully buried voxels are not counted.
-                if (num4 < num3)
+                if (vertexCountBefore < vertexCount)
                 {
-                    num2++;
+                    visibleVoxels++;
                 }
             }
         }
@@ -445,9 +445,8 @@ public class VoxelRender
         // locked.
         lock (this)
         {
-            voxels = voxels + num2;
+            voxels = voxels + visibleVoxels;
         }
-        return;
     }
 
     public void BeginDraw()
@@ -1067,7 +1066,7 @@ public class VoxelRender
     public void CrushSphere(Vector3 center, int radius)
     {
 
-        bool objs = false;
+        bool objectHit = false;
 
         // Only the chunk containing center is searched, so an object that straddles a chunk edge
         // is not hit from the neighbouring chunk.
@@ -1077,7 +1076,7 @@ public class VoxelRender
                 Mathf.Abs(center.z - voxObj.position.z) < voxObj.voxelMesh.depth / 2
                 && voxObj.energy > 0)
             {
-                objs = true;
+                objectHit = true;
                 // Each hit takes one energy. When energy reaches 0 exactly, the part of the object
                 // at or above center.y crumbles.
                 voxObj.energy--;
@@ -1090,7 +1089,7 @@ public class VoxelRender
 
         // When no object was hit, a radius-wide column from center.y up to the top of the level
         // collapses into falling particles that never expire.
-        if (!objs)
+        if (!objectHit)
         {
             for (int h = 0; h < Height - (int)center.y; h++)
             {
