@@ -26,7 +26,7 @@ public class Ship {
     private int maxUpgradeEnergy=250;
     private int activeShieldMax=350;
     private GameplayScreen screen;
-    private int tmpCount;
+    private int drawCount;
     public bool isDead;
     private bool hitted;
     private VoxelRender voxelRender;
@@ -69,15 +69,15 @@ public class Ship {
         if(preEnergy>energy)preEnergy--;
         }
 
-        tmpCount++;
-        // Runs before the dead check, so tmpCount keeps rising after death.
+        drawCount++;
+        // Runs before the dead check, so drawCount keeps rising after death.
         if(isDead)return;
 
         if(activeShieldCount>0 )
         activeShieldCount--;
         // Fires once as the shield counts down through 12, the same frames where the ring starts
         // shrinking.
-        if(activeShieldCount==(int)12){
+        if(activeShieldCount==12){
              screen.gameController.PlayClip(screen.gameController.ShieldSound, 1.0f, 0.4f);
         }
 
@@ -93,7 +93,7 @@ public class Ship {
 
         // hitted is set by Hit and cleared here, so the hit colour shows for a single drawn frame.
         if(hitted){
-            voxelRender.DrawMesh(voxelMesh,this.position+levelPosition,Layer.Dynamic,(byte)132);
+            voxelRender.DrawMesh(voxelMesh,this.position+levelPosition,Layer.Dynamic,132);
             hitted=false;
         }else{
            voxelRender.DrawMesh(voxelMesh,this.position+levelPosition,Layer.Dynamic);
@@ -105,10 +105,10 @@ public class Ship {
             // radius 5.
             float shieldMax=12;
              if(activeShieldCount>activeShieldMax -12){
-                 shieldMax=(float)(activeShieldMax -activeShieldCount);
+                 shieldMax=activeShieldMax -activeShieldCount;
              }
              if(activeShieldCount<12){
-                 shieldMax=(float)activeShieldCount;
+                 shieldMax=activeShieldCount;
              }
 
 
@@ -122,7 +122,7 @@ public class Ship {
             float shieldPosY=-2;
 
             Vector3 shieldPosition=new Vector3(this.realPosition.x+shieldPosX,this.realPosition.y+shieldPosY,this.realPosition.z+shieldPosZ);
-            voxelRender.DrawSphere(shieldPosition,(int)2,color ,Layer.Dynamic);
+            voxelRender.DrawSphere(shieldPosition,2,color ,Layer.Dynamic);
         }
         }
 
@@ -146,7 +146,7 @@ public class Ship {
     public void VelocityHit(Vector3 hitPosition){
         // Pushes away from the impact point in the horizontal plane only. y is zeroed after
         // Normalize, so the push is shorter than 3 when the hit comes from above or below.
-        var hitDirection=((Vector3) this.realPosition -hitPosition);
+        var hitDirection=this.realPosition -hitPosition;
         hitDirection.Normalize();
         hitDirection.y=0;
         this.hitVelocity= 3 *hitDirection;
@@ -215,19 +215,19 @@ public class Ship {
         for(int i=0;i<4;i++){
             voxelRender.SpawnParticle(this.position+levelPosition+
             new Vector3(
-            (float)UnityEngine.Random.Range(-5,5),
+            UnityEngine.Random.Range(-5,5),
             0,
             -5),
-            Vector3.back*(float)UnityEngine.Random.Range(1,5)*0.1f+
+            Vector3.back*UnityEngine.Random.Range(1,5)*0.1f+
             Vector3.down*0.1f,
             132,UnityEngine.Random.Range(10,65));
 
               voxelRender.SpawnParticle(this.position+levelPosition+
             new Vector3(
-            (float)UnityEngine.Random.Range(-2,2),
+            UnityEngine.Random.Range(-2,2),
             0,
             -5),
-            Vector3.back*(float)UnityEngine.Random.Range(1,7)*0.1f+
+            Vector3.back*UnityEngine.Random.Range(1,7)*0.1f+
             Vector3.down*0.1f,
             148,UnityEngine.Random.Range(10,20));
         }

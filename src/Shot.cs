@@ -31,11 +31,11 @@ public class Shot {
         for(int i=0;i<4;i++){
              // Enemy shots are drawn as 4 voxels spaced twice as far apart along their velocity as
              // player shots.
-             voxelRender.SetVoxel(this.position+this.velocity*(float)i*2,(byte)(164+this.flip),Layer.Dynamic);   
+             voxelRender.SetVoxel(this.position+this.velocity*i*2,(byte)(164+this.flip),Layer.Dynamic);   
               }
         }else{
         for(int i=0;i<4;i++){
-             voxelRender.SetVoxel(this.position+this.velocity*(float)i,(byte)(148+this.flip),Layer.Dynamic);   
+             voxelRender.SetVoxel(this.position+this.velocity*i,(byte)(148+this.flip),Layer.Dynamic);   
               }
         }
          // Switching between +1 and -1 alternates the colour index each frame, which makes the

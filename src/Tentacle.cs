@@ -15,7 +15,7 @@ public class Tentacle {
         this.position=position;
         // Both the vertical spacing and the sphere size start at partsCount and shrink by 0.9 per
         // part, so with 3 parts the heights are 0, 3 and 5.4.
-        float localRadius=(float)partsCount;
+        float localRadius=partsCount;
         for(int i=0;i<partsCount;i++){
             parts.Add(new Vector3(0,i*localRadius,0));
             localRadius*=0.9f;          
@@ -23,17 +23,15 @@ public class Tentacle {
     }
 
     public void Draw(VoxelRender voxelRender){
-       int color=0;
         float localScale=parts.Count;
         for(int i=0;i<parts.Count;i++){
         Vector3 part=parts[i];
         // The sway amplitude grows with the part index, so the base stays put and the tip swings
         // the widest. The x-based phase keeps tentacles from moving in step.
-        part.x=color*tentacleRadius*Mathf.Sin(localCount-0.0174f*16*position.x/4);
-        part.z=color*tentacleRadius*Mathf.Sin(localCount-0.0174f*4f*4*position.x);
-        voxelRender.DrawSphere(position+part,(int)(localScale),(byte)(98-8*color%32),Layer.Dynamic);
+        part.x=i*tentacleRadius*Mathf.Sin(localCount-0.0174f*16*position.x/4);
+        part.z=i*tentacleRadius*Mathf.Sin(localCount-0.0174f*4f*4*position.x);
+        voxelRender.DrawSphere(position+part,(int)localScale,(byte)(98-8*i%32),Layer.Dynamic);
         localScale*=0.9f;
-        color++;
         }
     }
 
