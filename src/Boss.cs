@@ -267,18 +267,18 @@ public class OctaBoss : Boss
     byte color = 161;
     for (int x = 0; x < 4; x++)
     {
-      float v1 = 0;
+      float segmentOffset = 0;
       for (int i = 0; i < 5; i++)
       {
         // Adds 11, 9, 7, 5, 3, so segment offsets from the centre are 11, 20, 27, 32, 35.
-        v1 += ((5 - i) * 2 + 1);
+        segmentOffset += ((5 - i) * 2 + 1);
         // 0.0174 approximates degrees to radians; arms sit at 45, 135, 225 and 315 degrees.
         float angle = (x * 90 + 45) * 0.0174f;
         float dev = (0.0696f * i) * Mathf.Sin(sinCount + 45 * x * 0.0174f);
         Vector3 delta = new Vector3(
-          v1 * Mathf.Sin(angle + dev),
+          segmentOffset * Mathf.Sin(angle + dev),
           -4 + 2 * Mathf.Sin(sinCount + i * 0.1f + x * 0.2f + position.z * 0.1f),
-          v1 * Mathf.Cos(angle + dev)
+          segmentOffset * Mathf.Cos(angle + dev)
         );
 
         screen.gameController.voxelRender.DrawSphere(position + delta, 6 - i, (byte)(98 - 8 * i % 32), Layer.Dynamic);
@@ -335,7 +335,6 @@ public class OctaBoss : Boss
       NextPhase();
       return;
     }
-    Action action = phase.actionsList[currentAction];
     distanceTravaled = 0;
     // Actions loop back to the first one while the phase still has energy.
     if (currentAction < phase.actionsList.Count - 1)
@@ -376,16 +375,16 @@ public class OctaBoss : Boss
 
     for (int x = 0; x < 4; x++)
     {
-      float v1 = 0;
+      float segmentOffset = 0;
       for (int i = 0; i < 5; i++)
       {
-        v1 += ((5 - i) * 2 + 1);
+        segmentOffset += ((5 - i) * 2 + 1);
         float angle = (x * 90 + 45) * 0.0174f;
         float dev = (0.0696f * i) * Mathf.Sin(sinCount + 45 * x * 0.0174f);
         Vector3 delta = new Vector3(
-          v1 * Mathf.Sin(angle + dev),
+          segmentOffset * Mathf.Sin(angle + dev),
           -4 + 2 * Mathf.Sin(sinCount + i * 0.1f + x * 0.2f + position.z * 0.1f),
-          v1 * Mathf.Cos(angle + dev)
+          segmentOffset * Mathf.Cos(angle + dev)
         );
 
         screen.gameController.voxelRender.ExplodeSphere(position + delta, 6 - i, (byte)(98 - 8 * i % 32));

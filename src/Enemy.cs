@@ -124,8 +124,8 @@ public class Enemy
       float x = orbitRadius * Mathf.Sin(localCount * orbitSpeed + i * 90 * 0.0174f);
       float z = orbitRadius * Mathf.Cos(localCount * orbitSpeed + i * 90 * 0.0174f);
       float y = -1.5f + orbitRadius / 2 * Mathf.Cos(localCount * 0.5f * orbitSpeed + i * 90 * 0.0174f);
-      Vector3 shotDeltaPosition = new Vector3(position.x + x, position.y + y, position.z + z);
-      voxelRender.DrawSphere(shotDeltaPosition, 2, this.orbitColor, Layer.Dynamic);
+      Vector3 orbitPosition = new Vector3(position.x + x, position.y + y, position.z + z);
+      voxelRender.DrawSphere(orbitPosition, 2, this.orbitColor, Layer.Dynamic);
     }
 
     // Alternates each frame so the laser colour flickers between 124 and 140.
@@ -134,16 +134,15 @@ public class Enemy
     {
       targetPosition = new Vector3(position.x + 2 * Mathf.Sin(localCount), 3, position.z + 2 * Mathf.Cos(localCount));
       voxelRender.DrawLine(position, targetPosition, (byte)(132 + 8 * flip), Layer.Dynamic);
-      List<Voxel> voxel = new List<Voxel>();
       // Voxels under the beam are removed; only every 8th one spawns debris to limit particles.
-      voxel.AddRange(voxelRender.CutGetVoxels(targetPosition, 3));
-      if (voxel.Count > 0)
-        for (int i = 0; i < voxel.Count; i += 8)
+      List<Voxel> voxels = voxelRender.CutGetVoxels(targetPosition, 3);
+      if (voxels.Count > 0)
+        for (int i = 0; i < voxels.Count; i += 8)
         {
           voxelRender.SpawnDebris(
-            voxel[i].position,
+            voxels[i].position,
             new Vector3(UnityEngine.Random.Range(-2, 2) * 0.1f, 0.6f, UnityEngine.Random.Range(-2, 2) * 0.1f),
-            voxel[i].color
+            voxels[i].color
             );
 
         }
@@ -168,25 +167,25 @@ public class Enemy
       float x = orbitRadius * Mathf.Sin(localCount * orbitSpeed + i * 90 * 0.0174f);
       float z = orbitRadius * Mathf.Cos(localCount * orbitSpeed + i * 90 * 0.0174f);
       float y = -1.5f + orbitRadius / 2 * Mathf.Cos(localCount * 0.5f * orbitSpeed + i * 90 * 0.0174f);
-      Vector3 shotDeltaPosition = new Vector3(position.x + x, position.y + y, position.z + z);
+      Vector3 orbitPosition = new Vector3(position.x + x, position.y + y, position.z + z);
 
       voxelRender.SpawnParticle(
-                              shotDeltaPosition + Vector3.left,
+                              orbitPosition + Vector3.left,
                               new Vector3(UnityEngine.Random.Range(0.1f, 0.2f) * orbitRadius, UnityEngine.Random.Range(0.4f, 1f), UnityEngine.Random.Range(-0.1f, 0.1f)),
                               240
                                 );
       voxelRender.SpawnParticle(
-                              shotDeltaPosition + Vector3.right,
+                              orbitPosition + Vector3.right,
                               new Vector3(UnityEngine.Random.Range(-0.1f, -0.2f) * orbitRadius, UnityEngine.Random.Range(0.4f, 1f), UnityEngine.Random.Range(-0.1f, 0.1f)),
                               240
                                 );
       voxelRender.SpawnParticle(
-                              shotDeltaPosition + Vector3.forward,
+                              orbitPosition + Vector3.forward,
                               new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(0.4f, 1f), UnityEngine.Random.Range(0.1f, 0.2f) * orbitRadius),
                               240
                                 );
       voxelRender.SpawnParticle(
-                              shotDeltaPosition + Vector3.back,
+                              orbitPosition + Vector3.back,
                               new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(0.4f, 1f), UnityEngine.Random.Range(-0.1f, -0.2f) * orbitRadius),
                               240
                                 );
@@ -195,7 +194,7 @@ public class Enemy
 
   void DropPrize(GameplayScreen screen)
   {
-    // Range is 1 to 14 exclusive, giving energy 2/14 (only when the ship is damaged), shield 1/14
+    // Range(1, 15) gives 1 to 14: energy 2/14 (only when the ship is damaged), shield 1/14
     // and upgrade otherwise.
     switch (UnityEngine.Random.Range(1, 15))
     {
@@ -221,7 +220,6 @@ public class Enemy
   {
     distanceTravaled += this.speed;
     Vector3 curPos = path.path.GetPointAtDistance(this.distanceTravaled, EndOfPathInstruction.Loop);
-    Vector3 dir = path.path.GetDirectionAtDistance(this.distanceTravaled, EndOfPathInstruction.Loop);
     position = levelPosition + curPos + localDelta;
     // Homing only begins once the enemy is within 224 units ahead of levelPosition; the step is
     // 2.5% of the x gap, capped at 0.6 a frame.

@@ -49,14 +49,6 @@ namespace PathCreation
             return position + (points[i] + (points[i + 1] - points[i]) * t) * scale;
         }
 
-        public Vector3 GetDirectionAtDistance(float distance, EndOfPathInstruction endOfPathInstruction)
-        {
-            int i = Segment(ref distance);
-            Vector3 direction = points[i + 1] - points[i];
-            direction.Normalize();
-            return direction;
-        }
-
         // Loop wraps the distance around the length; returns the segment that holds it.
         int Segment(ref float distance)
         {
