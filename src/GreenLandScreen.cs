@@ -44,8 +44,8 @@ public class GreenLandScreen : GameplayScreen
 
         generators.Add(new EnemyGenerator(0, 960, new Vector3(28, -22, 192)));
         generators.Add(new EnemyGenerator(0, 960, new Vector3(124, -22, 192)));
-        // The trailing true is an extra flag passed to the generator. It is used here on the long
-        // 24-enemy line and on the later lines built from paths 8, 9 and 12.
+        // The trailing true (randomX) moves each spawn a random distance along x. It is used here
+        // on the long 24-enemy line and on later lines built from paths 8 and 9.
         generators.Add(new EnemyGenerator(0, 980, 24, 16, gameController.Pathes[8], Vector3.zero, new Enemy(VoxelMeshName.TinyEnemy), true));
         generators.Add(new EnemyGenerator(0, 1020, 10, 32, gameController.Pathes[8], Vector3.zero, new Enemy(VoxelMeshName.StrongTinyEnemy), true));
 

@@ -89,13 +89,13 @@ public class IceLandScreen : GameplayScreen
 
     /// <summary>
     /// Runs every update and drops four snow flakes from the top of the volume within 256 ahead of
-    /// levelPosition. 19 * 8 = 152 spans the playfield width.
+    /// levelPosition, across the playfield width.
     /// </summary>
     public override void DoSpecialUpdate()
     {
         for (int i = 0; i < 4; i++)
         {
-            Vector3 pos = new Vector3(UnityEngine.Random.Range(0, 19 * 8), voxelRender.Height, UnityEngine.Random.Range(levelPosition.z, levelPosition.z + 256));
+            Vector3 pos = new Vector3(UnityEngine.Random.Range(0, voxelRender.Width), voxelRender.Height, UnityEngine.Random.Range(levelPosition.z, levelPosition.z + 256));
             voxelRender.SpawnDebris(pos, Vector3.down, 8);
         }
     }

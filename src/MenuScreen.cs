@@ -55,7 +55,7 @@ public class MenuScreen : Screen
         {
             // Particles spawn 256 ahead and move toward the camera at a speed of 1 to 3. Their
             // colour is 132 plus a multiple of 8, up to 180.
-            Vector3 pos = new Vector3(UnityEngine.Random.Range(0, 19 * 8), UnityEngine.Random.Range(4, voxelRender.Height), levelPosition.z + 256);
+            Vector3 pos = new Vector3(UnityEngine.Random.Range(0, voxelRender.Width), UnityEngine.Random.Range(4, voxelRender.Height), levelPosition.z + 256);
             voxelRender.SpawnParticle(pos, new Vector3(0, 0, -UnityEngine.Random.Range(1, 4)), (byte)(132 + UnityEngine.Random.Range(0, 7) * 8), 128, -0f);
         }
 
