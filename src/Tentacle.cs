@@ -24,12 +24,11 @@ public class Tentacle {
 
     public void Draw(VoxelRender voxelRender){
         float localScale=parts.Count;
+        Vector3 sway=Sway();
         for(int i=0;i<parts.Count;i++){
-        Vector3 part=parts[i];
         // The sway amplitude grows with the part index, so the base stays put and the tip swings
-        // the widest. The x-based phase keeps tentacles from moving in step.
-        part.x=i*tentacleRadius*Mathf.Sin(localCount-0.0174f*16*position.x/4);
-        part.z=i*tentacleRadius*Mathf.Sin(localCount-0.0174f*4f*4*position.x);
+        // the widest.
+        Vector3 part=parts[i]+i*sway;
         voxelRender.DrawSphere(position+part,(int)localScale,(byte)(98-8*i%32),Layer.Dynamic);
         localScale*=0.9f;
         }
@@ -39,8 +38,7 @@ public class Tentacle {
         // Uses the same radius series and sway as Draw so hits line up with the spheres that are
         // drawn. Returns on the first part that overlaps.
         float shotScale=parts.Count;
-        Vector3 sway=new Vector3(tentacleRadius*Mathf.Sin(localCount-0.0174f*16*position.x/4),0,
-            tentacleRadius*Mathf.Sin(localCount-0.0174f*4f*4*position.x));
+        Vector3 sway=Sway();
         int i=0;
         foreach (var part in parts) {
             if(Vector3.Distance(part+i*sway+position,hitPosition)<shotScale+hitRadius)
@@ -54,6 +52,12 @@ public class Tentacle {
 
     }
     
+    // The sideways sway of one part step; the x-based phase keeps tentacles from moving in step.
+    private Vector3 Sway(){
+        return new Vector3(tentacleRadius*Mathf.Sin(localCount-0.0174f*16*position.x/4),0,
+            tentacleRadius*Mathf.Sin(localCount-0.0174f*4f*4*position.x));
+    }
+
     public void Update(VoxelRender voxelRender){
         // While below height 4 it climbs 0.5 per frame, cutting holes in the static ground and
         // throwing debris. tentacleRadius drops here, so the sway stays small during the rise.
